@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no data.
+/// </summary>
+public class SaveData
+{
+}

@@ -1,0 +1,124 @@
+using UnityEngine;
+
+namespace TheInfiniteBlack.Unity.UI
+{
+	/// <summary>
+	/// Changes a colour group on the same object in response to hover, press and enable events.
+	/// </summary>
+	public class UISpriteColorGroupControllerEventListener : MonoBehaviour
+	{
+		protected UISpriteColorGroupController target;
+
+		public int groupId;
+		public Color normal = new Color(1f, 1f, 1f, 1f);
+		public Color hover = new Color(1f, 1f, 1f, 1f);
+		public Color pressed = new Color(1f, 1f, 1f, 1f);
+		public Color selected = new Color(1f, 1f, 1f, 1f);
+		public Color disabled = new Color(0f, 0f, 0f, 0f);
+		public float duration = 0.2f;
+		public bool stickySelect;
+
+		protected bool _cancelHover;
+		/// <summary>
+		/// While _stickPress is true, hover, press and disable events leave the colour alone.
+		/// </summary>
+		protected bool _stickPress;
+		protected bool _isEnabled;
+
+		public UISpriteColorGroupControllerEventListener()
+		{
+		}
+
+		public void SetPressed(bool isPressed, bool holdPressState)
+		{
+			if (target != null)
+			{
+				_stickPress = holdPressState;
+				if (isPressed)
+				{
+					target.SetColor(groupId, duration, pressed);
+				}
+				else
+				{
+					target.SetColor(groupId, duration, normal);
+				}
+			}
+		}
+
+		public bool isEnabled
+		{
+			get
+			{
+				if (!enabled)
+				{
+					return false;
+				}
+				Collider component = GetComponent<Collider>();
+				// Counts as enabled only if a collider exists and is enabled.
+				return (bool)component && component.enabled;
+			}
+			set
+			{
+				// Any assigned value tweens to the disabled colour, even true; without a collider
+				// nothing happens.
+				Collider component = GetComponent<Collider>();
+				if (component != null)
+				{
+					component.enabled = value;
+					if (target != null)
+					{
+						target.SetColor(groupId, duration, disabled);
+					}
+				}
+			}
+		}
+
+		protected void OnPress(bool isPressed)
+		{
+			// target.enabled is read before the null check, so this needs target to be set.
+			if (target.enabled && UICamera.currentTouch != null && target != null && !_stickPress)
+			{
+				if (isPressed)
+				{
+					target.SetColor(groupId, duration, pressed);
+				}
+				else
+				{
+					target.SetColor(groupId, duration, normal);
+				}
+			}
+		}
+
+		protected void OnHover(bool isOver)
+		{
+			if (target.enabled && !_stickPress)
+			{
+				target.SetColor(groupId, duration, (!isOver) ? normal : hover);
+			}
+		}
+
+		/// <summary>
+		/// Turns itself off if the object has no UISpriteColorGroupController.
+		/// </summary>
+		protected virtual void OnEnable()
+		{
+			if (!target)
+			{
+				target = GetComponent<UISpriteColorGroupController>();
+			}
+			if (!target)
+			{
+				enabled = false;
+			}
+		}
+
+		protected virtual void OnDisable()
+		{
+			if (target != null && !_stickPress)
+			{
+				// Snaps to the normal colour without a tween.
+				target.SetColor(groupId, normal);
+			}
+		}
+	}
+}
