@@ -91,7 +91,7 @@ where T2 : IGeneralScrollViewContext<T1>
 
 	protected virtual void OnEnable()
 	{
-
+		StartCoroutine(RefreshViewCoroutine());
 	}
 
 	protected virtual void OnDisable()

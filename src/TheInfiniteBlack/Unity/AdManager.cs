@@ -6,7 +6,6 @@ using TheInfiniteBlack.Unity.UI;
 using AdvancedInspector;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 namespace TheInfiniteBlack.Unity
 {

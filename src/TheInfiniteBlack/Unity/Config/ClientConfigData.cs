@@ -158,7 +158,7 @@ namespace TheInfiniteBlack.Unity.Config
     [XmlIgnore]
     public sbyte serverId { get { return unchecked ((sbyte)(serverIdInt)); } set { serverIdInt = value; } }
     [XmlIgnore]
-    public ShipClass shipClass { get { return unchecked((ShipClass)(System.Enum.IsDefined(typeof(ShipClass), (sbyte)shipClassInt) ? (int)System.Enum.ToObject(typeof(ShipClass), (sbyte)shipClassInt) : -1)); } set { shipClassInt = unchecked ((int)(value)); } }
+    public ShipClass shipClass { get { return unchecked((ShipClass)(System.Enum.IsDefined(typeof(ShipClass), (sbyte)shipClassInt) ? (int)(ShipClass)System.Enum.ToObject(typeof(ShipClass), (sbyte)shipClassInt) : -1)); } set { shipClassInt = unchecked ((int)(value)); } }
 
     public LoginInfo()
     {

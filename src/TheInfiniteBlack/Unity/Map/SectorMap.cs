@@ -170,7 +170,7 @@ namespace TheInfiniteBlack.Unity.Map
                 controller.SnapToSector(TibProxy.gameState.MyLoc);
                 // Assigning the field directly bypasses the riftSpace setter, so the skybox is not
                 // updated at this point.
-                _riftSpace = !TibProxy.gameState.MyLoc.Rift;
+                _riftSpace = TibProxy.gameState.MyLoc.Rift;
                 controller.TranslateToPlayerSector(false);            
             }
         }

@@ -1,0 +1,9 @@
+namespace TheInfiniteBlack.Library
+{
+  public enum SectorClass
+  {
+    FriendlyTurf,
+    Neutral,
+    Hostile
+  }
+}
