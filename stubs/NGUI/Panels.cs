@@ -93,7 +93,7 @@ public class UIScrollView : MonoBehaviour
     protected bool mCalculatedBounds;
     private bool mDragging;
 
-    public UIPanel panel { get { return mPanel; } }
+    public UIPanel panel { get { return mPanel ? mPanel : mPanel = GetComponent<UIPanel>(); } }
     public bool isDragging { get { return mDragging; } }
 
     public virtual Bounds bounds
@@ -103,21 +103,21 @@ public class UIScrollView : MonoBehaviour
             if (!mCalculatedBounds)
             {
                 mCalculatedBounds = true;
-                mBounds = NGUIMath.CalculateRelativeWidgetBounds(mTrans, mTrans);
+                mBounds = NGUIMath.CalculateRelativeWidgetBounds(transform, transform);
             }
             return mBounds;
         }
     }
 
-    public virtual bool shouldMoveVertically { get { return bounds.size.y > mPanel.finalClipRegion.w + 0.001f; } }
+    public virtual bool shouldMoveVertically { get { return bounds.size.y > panel.finalClipRegion.w + 0.001f; } }
 
     public bool RestrictWithinBounds(bool instant)
     {
         var b = bounds;
-        var offset = mPanel.CalculateConstrainOffset(b.min, b.max);
+        var offset = panel.CalculateConstrainOffset(b.min, b.max);
         if (offset.sqrMagnitude <= 0.1f) return false;
         if (instant) Move(offset);
-        else SpringPosition.Begin(gameObject, mTrans.localPosition + offset, 13f);
+        else SpringPosition.Begin(gameObject, transform.localPosition + offset, 13f);
         return true;
     }
 
@@ -127,7 +127,7 @@ public class UIScrollView : MonoBehaviour
     public virtual void SetDragAmount(float x, float y, bool updateScrollbars)
     {
         var b = bounds;
-        var c = mPanel.finalClipRegion;
+        var c = panel.finalClipRegion;
         var cx = NGUIMath.Lerp(b.min.x + c.z / 2f, b.max.x - c.z / 2f, x);
         var cy = NGUIMath.Lerp(b.max.y - c.w / 2f, b.min.y + c.w / 2f, y);
         Move(new Vector3(c.x - cx, c.y - cy));
@@ -145,8 +145,8 @@ public class UIScrollView : MonoBehaviour
 
     private void Move(Vector3 delta)
     {
-        mTrans.localPosition += delta;
-        mPanel.NotifyMoved();
+        transform.localPosition += delta;
+        panel.NotifyMoved();
     }
 
     private void Awake()
