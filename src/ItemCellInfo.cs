@@ -10,6 +10,7 @@ using UnityEngine;
 public abstract class ItemCellInfoBase : IScrollViewCellInfo
 {
     protected StringBuilder mTitle, mSubTitle, mDescription, mPros, mCons;
+    private Vector3 _localPosition;
 
     protected ItemCellInfoBase(Transform cellPrefab)
     {
@@ -18,7 +19,18 @@ public abstract class ItemCellInfoBase : IScrollViewCellInfo
 
     public abstract object cellData { get; }
 
-    public Vector3 localPosition { get; set; }
+    /// <summary>
+    /// A bound row moves with its cell.
+    /// </summary>
+    public Vector3 localPosition
+    {
+        get { return _localPosition; }
+        set
+        {
+            _localPosition = value;
+            if (isBound) cellTransform.localPosition = value;
+        }
+    }
 
     public Vector3 extents { get; protected set; }
 
