@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A dialog under the DialogManager. Showing activates it (OnAwake runs at its first activation),
-/// registers its event handlers and runs OnShow; hiding runs OnHide, unregisters them and deactivates
-/// it.
+/// A dialog under the DialogManager. OnAwake runs once, when the manager finds it or at its first
+/// activation. Showing activates it, registers its event handlers and runs OnShow; hiding runs
+/// OnHide, unregisters them and deactivates it.
 /// </summary>
 public abstract class DialogBase : MonoBehaviour
 {
@@ -13,6 +13,8 @@ public abstract class DialogBase : MonoBehaviour
     public object[] args { get; set; }
 
     public bool isShowing { get; private set; }
+
+    private bool _isAwake;
 
     /// <summary>
     /// Hides the other dialogs first.
@@ -63,8 +65,18 @@ public abstract class DialogBase : MonoBehaviour
     {
     }
 
+    internal void Wake()
+    {
+        if (_isAwake)
+        {
+            return;
+        }
+        _isAwake = true;
+        OnAwake();
+    }
+
     private void Awake()
     {
-        OnAwake();
+        Wake();
     }
 }

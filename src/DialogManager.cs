@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Holds the scene's dialogs, inactive ones included, found under it at Awake.
+/// Holds the scene's dialogs, inactive ones included, found under it and woken at its Awake.
 /// </summary>
 public class DialogManager : MonoBehaviour
 {
@@ -33,5 +33,9 @@ public class DialogManager : MonoBehaviour
     {
         _instance = this;
         _dialogs = GetComponentsInChildren<DialogBase>(true);
+        foreach (var d in _dialogs)
+        {
+            d.Wake();
+        }
     }
 }

@@ -21,9 +21,10 @@ public class CountingDialog : DialogBase
 public class GameCoreTests
 {
     /// <summary>The proxy, connected to the stand-in server, and a dialog manager with the popup.</summary>
-    public static Server Connect(Scene scene, ClientSector start, ClientStarPort port = null)
+    public static Server Connect(Scene scene, ClientSector start, ClientStarPort port = null, System.Action<Transform> addDialogs = null)
     {
         var dialogs = scene.Object("dialogs", null, false);
+        if (addDialogs != null) addDialogs(dialogs.transform);
         var popup = scene.Object("popup", dialogs.transform, false).AddComponent<PopupWindow>();
         popup.message = scene.Add<UILabel>("message", popup.transform);
         scene.Object("counting", dialogs.transform, false).AddComponent<CountingDialog>();
@@ -95,12 +96,5 @@ public class GameCoreTests
             dialog.Hide();
             Assert.Equal(new[] { "awake", "register", "show", "hide", "unregister", "register", "show", "hide", "unregister" }, dialog.calls);
         }
-    }
-
-    [Fact]
-    public void LibraryErrorsGoThroughTheClientLog()
-    {
-        var log = Scene.Log(() => Log.E(ClientLog.Instance, "Add", new System.Exception("lost")));
-        Assert.StartsWith("[E] ClientLog: Add: System.Exception: lost", log);
     }
 }

@@ -79,22 +79,22 @@ public class ItemTests
     /// <summary>The item card list, the engineering dialog and the proxy connected at a star port.</summary>
     private static ItemScrollView List(Scene scene, out Server server)
     {
-        server = GameCoreTests.Connect(scene, new ClientSector(1, 1, SectorClass.FriendlyTurf, false), new ClientStarPort());
-        var dialog = scene.Object("engineering", null, false).AddComponent<ItemEngineeringDialog>();
-        var details = scene.Object("details", dialog.transform).AddComponent<ItemDetailsCard>();
-        details.icon = scene.Add<UITexture>("icon", details.transform);
-        details.title = scene.Add<UILabel>("title", details.transform);
-        details.subTitle = scene.Add<UILabel>("subTitle", details.transform);
-        details.description = scene.Add<UILabel>("description", details.transform);
-        details.equipPoints = scene.Add<UILabel>("ep", details.transform);
-        details.durability = scene.Add<UILabel>("durability", details.transform);
-        details.creditValue = scene.Add<UILabel>("credits", details.transform);
-        details.detailsTextList = scene.Add<UITextList>("details", details.transform);
-        details.detailsTextList.textLabel = scene.Add<UILabel>("text", details.transform);
-        details.detailsTextList.scrollBar = scene.Add<UIScrollBar>("scrollBar", details.transform);
-        dialog.detailsCard = details;
-        dialog.transform.parent = DialogManager.GetDialog<PopupWindow>().transform.parent;
-        dialog.transform.parent.gameObject.AddComponent<DialogManager>();
+        server = GameCoreTests.Connect(scene, new ClientSector(1, 1, SectorClass.FriendlyTurf, false), new ClientStarPort(), dialogs =>
+        {
+            var dialog = scene.Object("engineering", dialogs, false).AddComponent<ItemEngineeringDialog>();
+            var details = scene.Object("details", dialog.transform).AddComponent<ItemDetailsCard>();
+            details.icon = scene.Add<UITexture>("icon", details.transform);
+            details.title = scene.Add<UILabel>("title", details.transform);
+            details.subTitle = scene.Add<UILabel>("subTitle", details.transform);
+            details.description = scene.Add<UILabel>("description", details.transform);
+            details.equipPoints = scene.Add<UILabel>("ep", details.transform);
+            details.durability = scene.Add<UILabel>("durability", details.transform);
+            details.creditValue = scene.Add<UILabel>("credits", details.transform);
+            details.detailsTextList = scene.Add<UITextList>("details", details.transform);
+            details.detailsTextList.textLabel = scene.Add<UILabel>("text", details.transform);
+            details.detailsTextList.scrollBar = scene.Add<UIScrollBar>("scrollBar", details.transform);
+            dialog.detailsCard = details;
+        });
 
         var go = scene.Object("list", null, false);
         var list = go.AddComponent<ItemScrollView>();

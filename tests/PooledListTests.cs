@@ -130,6 +130,7 @@ public class PooledListTests
             data.Add(cell);
             data.DropFromList(cell);
             var log = Scene.Log(() => Assert.Throws<PooledScrollViewCellInfoCollectionBase<EquipmentItemCellInfo>.InconsistentDataException>(() => data.Remove(cell)));
+            Assert.Contains("[E] CorruptibleCollection: Add(IScrollListCellInfo): ", log);
             Assert.Contains("cellInfo exists in _infoLookup but not in _infoList", log);
         }
     }

@@ -62,6 +62,7 @@ namespace DarkTonic.MasterAudio
         }
 
         internal static PlaylistController Instance;
+        public string startPlaylistName;
         private bool _ready;
 
         public bool ControllerIsReady { get { return _ready; } }
@@ -75,6 +76,10 @@ namespace DarkTonic.MasterAudio
         }
 
         private void Awake() { Instance = this; }
-        private void Start() { _ready = true; }
+        private void Start()
+        {
+            _ready = true;
+            if (!string.IsNullOrEmpty(startPlaylistName)) StartPlaylist(startPlaylistName);
+        }
     }
 }

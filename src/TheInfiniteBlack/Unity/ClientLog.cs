@@ -4,8 +4,8 @@ using UnityEngine;
 namespace TheInfiniteBlack.Unity
 {
   /// <summary>
-  /// The client's log: one line per call through Debug.Log, naming the level and the sender. It is
-  /// also the library's logger.
+  /// The client's log: one line per call through Debug.Log, naming the level and the sender. TibProxy
+  /// sets it as the library's logger.
   /// </summary>
   public class ClientLog : Library.ILogger
   {
@@ -15,12 +15,7 @@ namespace TheInfiniteBlack.Unity
     {
       get
       {
-        if (_instance == null)
-        {
-          _instance = new ClientLog();
-          Library.Log.Logger = _instance;
-        }
-        return _instance;
+        return _instance ?? (_instance = new ClientLog());
       }
     }
 

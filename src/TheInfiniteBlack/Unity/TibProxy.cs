@@ -36,6 +36,7 @@ namespace TheInfiniteBlack.Unity
     protected override void Awake()
     {
       base.Awake();
+      Library.Log.Logger = ClientLog.Instance;
       gameState = null;
       accountManager = new TibAccountManager(new AccountManager());
     }
