@@ -349,7 +349,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly && !allFields) continue;
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly && !allFields) continue;
                     if (!allFields && !f.IsPublic && t.Assembly != typeof(Object).Assembly) continue;
                     f.SetValue(to, Clone(f.GetValue(from), map));
                 }
