@@ -77,14 +77,14 @@ public class GameSystemTests
                 var news = manager.LoadFile("news");
                 FramesUntil(news.IsDone);
                 Assert.False(manager.LoadFile("news").IsDone());
-                Scene.Frames(30);
+                Scene.Frames(31);
                 Assert.Same(notes, manager.LoadFile("notes"));
                 Assert.False(notes.IsDone());
                 FramesUntil(notes.IsDone);
                 Assert.Matches("^release [345]$", notes.fileText);
 
                 http.Stop();
-                Scene.Frames(30);
+                Scene.Frames(31);
                 manager.LoadFile("notes");
                 FramesUntil(notes.IsDone);
                 Assert.False(notes.wwwLoadSuccess);
@@ -92,7 +92,7 @@ public class GameSystemTests
                 Assert.Equal(System.IO.File.ReadAllText(saved), notes.fileText);
 
                 System.IO.File.Delete(saved);
-                Scene.Frames(30);
+                Scene.Frames(31);
                 manager.LoadFile("notes");
                 FramesUntil(notes.IsDone);
                 Assert.Contains("check your network connection", DialogManager.GetDialog<PopupWindow>().message.text);
