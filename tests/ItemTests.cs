@@ -116,6 +116,18 @@ public class ItemTests
         return list.cardSpawnPool.GetComponentsInChildren<GeneralItemCard>(false);
     }
 
+    /// <summary>Shows one item in the list, runs two frames and opens the card's action bar.</summary>
+    private static GeneralItemCard OpenCard(ItemScrollView list, EquipmentItem item, ItemViewContext context)
+    {
+        list.context.viewContext = context;
+        list.context.items = new[] { item };
+        list.RefreshView();
+        Scene.Frames(2);
+        var card = Cards(list).Single();
+        card.gameObject.SendMessage("OnClick");
+        return card;
+    }
+
     [Fact]
     public void ListSpawnsOneCardPerItemWhenItsContextChanges()
     {
@@ -150,10 +162,7 @@ public class ItemTests
             Server server;
             var list = List(scene, out server);
             var laser = Item("Laser", ItemRarity.Rare);
-            list.context.items = new[] { laser };
-            list.RefreshView();
-            Scene.Frames(2);
-            var card = Cards(list).Single();
+            var card = OpenCard(list, laser, ItemViewContext.InventorySelf);
             Assert.Equal("[0080ff]Rare Weapon[-] ", card.subTitle.text);
             Assert.Equal("[d1f1ff]Fires [g]fast[-][-]", card.description.text);
             Assert.Equal("12", card.equipPoints.text);
@@ -161,14 +170,12 @@ public class ItemTests
             Assert.Equal("$300", card.creditValue.text);
             Assert.Equal(60 + 48 + 20 + 4 + 12, card.GetComponent<UIWidget>().height);
             bool Shown(SBUIButton b) { return b.gameObject.activeInHierarchy; }
-            card.gameObject.SendMessage("OnClick");
             Assert.True(Shown(card.equip) && Shown(card.toBank) && Shown(card.toAuction) && Shown(card.upgrade));
             Assert.False(Shown(card.unequip) || Shown(card.toInventory));
 
             foreach (var button in new[] { card.equip, card.toBank, card.jettison, card.scrap }) button.gameObject.SendMessage("OnClick");
             card.isEquipped = true;
             card.Refresh();
-            card.gameObject.SendMessage("OnClick");
             Assert.Equal("_Rare Laser", card.name);
             Assert.False(Shown(card.equip) || Shown(card.toAuction) || Shown(card.upgrade));
             card.unequip.gameObject.SendMessage("OnClick");
@@ -189,19 +196,10 @@ public class ItemTests
         {
             Server server;
             var list = List(scene, out server);
-            list.context.viewContext = ItemViewContext.InventoryOther;
-            list.context.items = new[] { Item("Laser", ItemRarity.Rare) };
-            list.RefreshView();
-            Scene.Frames();
-            var card = Cards(list).Single();
-            card.gameObject.SendMessage("OnClick");
+            var card = OpenCard(list, Item("Laser", ItemRarity.Rare), ItemViewContext.InventoryOther);
             Assert.False(card.actionBarGrid.gameObject.activeInHierarchy);
 
-            list.context.viewContext = ItemViewContext.Bank;
-            list.context.items = new[] { Item("Plate", ItemRarity.Rare, false) };
-            list.RefreshView();
-            card = Cards(list).Single();
-            card.gameObject.SendMessage("OnClick");
+            card = OpenCard(list, Item("Plate", ItemRarity.Rare, false), ItemViewContext.Bank);
             Assert.Equal(new[] { "toInventory", "scrap", "upgrade" }, card.actionBarGrid.GetComponentsInChildren<SBUIButton>(false).Select(b => b.name));
             Assert.Equal("ITEM CANNOT BE AUCTIONED", card.specialNote.text);
             Assert.True(card.specialNote.parent.gameObject.activeInHierarchy);
@@ -244,12 +242,7 @@ public class ItemTests
             Server server;
             var list = List(scene, out server);
             var laser = Item("Laser", ItemRarity.Rare);
-            list.context.items = new[] { laser };
-            list.RefreshView();
-            Scene.Frames();
-            var card = Cards(list).Single();
-            card.gameObject.SendMessage("OnClick");
-            card.upgrade.gameObject.SendMessage("OnClick");
+            OpenCard(list, laser, ItemViewContext.InventorySelf).upgrade.gameObject.SendMessage("OnClick");
             var dialog = DialogManager.GetDialog<ItemEngineeringDialog>();
             var details = dialog.detailsCard;
             Assert.Same(laser, details.dialogContext.engineeredItem);
