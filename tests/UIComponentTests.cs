@@ -374,6 +374,16 @@ public class UIComponentTests
             Scene.Frames();
             Assert.Equal(290, both.width);
             Assert.Equal(300, baseWidget.width);
+
+            var sprite = scene.Add<UISprite>("sprite", go.transform);
+            sprite.atlas = go.AddComponent<UIAtlas>();
+            sprite.atlas.spriteList.Add(new UISpriteData { name = "frame", width = 64, height = 32 });
+            sprite.spriteName = "frame";
+            sprite.gameObject.AddComponent<UIWidgetSizeGroup>().groupId = 1;
+            controller.makePixelPerfect = true;
+            controller.UpdateGroupNow();
+            Assert.Equal(64, sprite.width);
+            Assert.Equal(32, sprite.height);
         }
     }
 
