@@ -51,7 +51,7 @@ public class SectorMapTests
             int x, y;
             map.WorldCoordsToSectorCoords(map.SectorCoordsToWorldCoords(12, 34), out x, out y);
             Assert.Equal(new[] { 12, 34 }, new[] { x, y });
-            var list = map.BuildPlayerList(new MapSector(3, 4, Vector3.zero));
+            var list = map.BuildPlayerList(new MapSector(3, 4));
             Assert.Equal(new Vector3(6f, -7.5f), list.transform.localPosition);
             map.ReleasePlayerList(list);
             Assert.False(list.gameObject.activeInHierarchy);

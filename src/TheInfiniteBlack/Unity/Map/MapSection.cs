@@ -26,7 +26,7 @@ namespace TheInfiniteBlack.Unity.Map
                 {
                     // Sector rows grow downward, as in SectorMap's coordinates.
                     var pos = new Vector3(i * step.x, -j * step.y);
-                    var sector = new MapSector(x * sectionSize + i, y * sectionSize + j, pos);
+                    var sector = new MapSector(x * sectionSize + i, y * sectionSize + j);
                     for (var v = 0; v < 4; v++) sector.vertices[v] = pos + builder.quad[v];
                     section._sectors.Add(sector);
                 }
@@ -57,15 +57,16 @@ namespace TheInfiniteBlack.Unity.Map
     {
         public readonly int x;
         public readonly int y;
-        public readonly Vector3 localPosition;
+        /// <summary>
+        /// The tile's corners in its section.
+        /// </summary>
         public readonly Vector3[] vertices = new Vector3[4];
         public bool isPlayerSector;
 
-        public MapSector(int x, int y, Vector3 localPosition)
+        public MapSector(int x, int y)
         {
             this.x = x;
             this.y = y;
-            this.localPosition = localPosition;
         }
     }
 
