@@ -74,8 +74,8 @@ public class ItemDetailsCard : MonoBehaviour
         tmp.AppendLine(itm.Cons.Replace("\n", "\n" + "[r]"));
         Markup.GetNGUI(tmp);
         
-        // This reads the bar size from before the new text is added, so it reflects the previous
-        // content.
+        detailsTextList.Clear();
+        detailsTextList.Add(tmp.ToString());
         if(((UIScrollBar)this.detailsTextList.scrollBar).barSize < 1.0f)
         {
             NGUITools.SetActiveSelf(this.detailsTextList.scrollBar.gameObject, true);
@@ -84,9 +84,6 @@ public class ItemDetailsCard : MonoBehaviour
         {
             NGUITools.SetActiveSelf(this.detailsTextList.scrollBar.gameObject, false);
         }
-
-        detailsTextList.Clear();
-        detailsTextList.Add(tmp.ToString());
         // The list is scrolled back to the top for each new item.
         detailsTextList.scrollValue = 0;
 

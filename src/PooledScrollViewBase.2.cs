@@ -339,14 +339,14 @@ public abstract class PooledScrollViewBase<T> : UIScrollView where T : class, IS
 
     /// <summary>
     /// Full pass after a swap or clear. Rows are dropped before relayout, and the position is reset
-    /// before and after the bounds change.
+    /// after the cells are laid out and again after the bounds change.
     /// </summary>
     protected virtual void OnResetCellPositions()
     {
         ResetVisibleInfos();
-        ResetPosition();
         UpdateCellPositions();
         InvalidateBounds();
+        ResetPosition();
         UpdateVisibleCellData();
         ResetPosition();
     }

@@ -373,16 +373,16 @@ public abstract class PooledScrollViewBase : UIScrollView
     }
 
     /// <summary>
-    /// Full pass after the data was swapped or cleared. All rows are dropped first. ResetPosition
-    /// runs before layout so visibility is measured from the start, and again after the bounds
-    /// change.
+    /// Full pass after the data was swapped or cleared. All rows are dropped first. The cells are
+    /// laid out before ResetPosition so visibility is measured from the start, and it runs again
+    /// after the bounds change.
     /// </summary>
     protected virtual void OnResetCellPositions()
     {
         ResetVisibleInfos();
-        ResetPosition();
         UpdateCellPositions();
         InvalidateBounds();
+        ResetPosition();
         UpdateVisibleCellData();
         ResetPosition();
 

@@ -202,7 +202,7 @@ public class ItemTests
             card = OpenCard(list, Item("Plate", ItemRarity.Rare, false), ItemViewContext.Bank);
             Assert.Equal(new[] { "toInventory", "scrap", "upgrade" }, card.actionBarGrid.GetComponentsInChildren<SBUIButton>(false).Select(b => b.name));
             Assert.Equal("ITEM CANNOT BE AUCTIONED", card.specialNote.text);
-            Assert.True(card.specialNote.parent.gameObject.activeInHierarchy);
+            Assert.True(card.specialNote.gameObject.activeInHierarchy);
             card.toInventory.gameObject.SendMessage("OnClick");
             Assert.Equal("ItemFromBank", server.requests.Single().action);
         }
@@ -247,7 +247,9 @@ public class ItemTests
             var details = dialog.detailsCard;
             Assert.Same(laser, details.dialogContext.engineeredItem);
             Assert.Equal(string.Empty, details.title.text);
+            details.detailsTextList.textLabel.height = 64;
             Scene.Frames();
+            Assert.True(details.detailsTextList.scrollBar.gameObject.activeInHierarchy);
             Assert.Equal("Weapon", details.icon.mainTexture.name);
             Assert.Equal("Laser", details.title.text);
             Assert.Equal("[0080ff]Rare Weapon", details.subTitle.text);

@@ -62,15 +62,15 @@ public class PooledListTests
             var view = View<AuctionHouseScrollView>(scene, out pool);
             view.cellPool = pool;
             view.cellPadding = new Vector2(0f, 4f);
+            view.bottomBuffer = 100;
             view.gameObject.SetActive(true);
             var prefab = RowPrefab<AuctionHouseItemCell>(scene);
             var data = (PooledScrollViewCellInfoCollection<AuctionItemCellInfo>)view.data;
             for (var i = 0; i < 10; i++) data.Add(new AuctionItemCellInfo(new ClientAuction(ItemTests.Item("Laser" + i, ItemRarity.Rare)), "bid " + i, prefab));
             Scene.Frames();
-            Assert.Equal(new[] { -61f, -187f }, RowPositions(view));
+            Assert.Equal(new[] { -61f, -187f, -313f }, RowPositions(view));
             Assert.Equal("bid 0", view.GetComponentsInChildren<AuctionHouseItemCell>(false)[0].auctionDetails.text);
 
-            view.bottomBuffer = 100;
             view.transform.localPosition += new Vector3(0f, 150f);
             Scene.Frames();
             Assert.Equal(new[] { -187f, -313f, -439f }, RowPositions(view));
@@ -93,6 +93,7 @@ public class PooledListTests
             SpawnPool pool;
             var view = View<EquipmentItemScrollView>(scene, out pool);
             view.cellPool = pool;
+            view.bottomBuffer = 100;
             view.gameObject.SetActive(true);
             var prefab = RowPrefab<GeneralEquipmentItemCell>(scene);
             var items = Enumerable.Range(0, 4).Select(i => ItemTests.Item("Laser" + i, ItemRarity.Rare)).ToArray();
@@ -101,7 +102,7 @@ public class PooledListTests
             view.AddCell(new EquipmentItemCellInfo(items[0], prefab));
             Assert.Equal(4, view.data.Count);
             Scene.Frames();
-            Assert.Equal(new[] { -66f, -198f }, RowPositions(view));
+            Assert.Equal(new[] { -66f, -198f, -330f }, RowPositions(view));
             Assert.Equal("Laser1", cells[1].cellTransform.GetComponent<GeneralEquipmentItemCell>().title.text);
 
             var data = (PooledScrollViewCellInfoCollection<EquipmentItemCellInfo>)view.data;
@@ -110,7 +111,7 @@ public class PooledListTests
             Scene.Frames();
             Assert.Equal(3, data.values.Count());
             Assert.False(cells[0].isBound);
-            Assert.Equal(new[] { -66f, -198f }, RowPositions(view));
+            Assert.Equal(new[] { -66f, -198f, -330f }, RowPositions(view));
 
             data.Clear();
             Scene.Frames();

@@ -45,6 +45,7 @@ public class SectorMapTests
             Assert.Equal(new Vector3(20f, -20f), sections[9].transform.localPosition);
             Assert.Equal(11, sections[9].sectors[1].x);
             Assert.Equal(1f, map.loadProgress);
+            Assert.Equal(64 * RealTime.deltaTime, map.totalLoadTime, 4);
             Assert.Equal("login", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.False(camera.enabled);
 

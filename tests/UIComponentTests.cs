@@ -263,8 +263,10 @@ public class UIComponentTests
             Scene.Frames(10);
             Assert.Equal(1, longPresses);
             go.SendMessage("OnPress", false);
+            go.SendMessage("OnPress", true);
+            go.SendMessage("OnPress", false);
             Assert.Equal(1, longPresses);
-            Assert.Equal(1, clicks);
+            Assert.Equal(2, clicks);
         }
     }
 
@@ -447,6 +449,10 @@ public class UIComponentTests
             listener.isEnabled = false;
             Assert.False(listener.isEnabled);
             Assert.Equal(Blue, sprite.color);
+            listener.isEnabled = true;
+            Assert.Equal(listener.normal, sprite.color);
+            var lone = scene.Add<UISpriteColorGroupControllerEventListener>("lone");
+            Assert.DoesNotContain("Exception", Scene.Log(() => lone.gameObject.SendMessage("OnPress", true)));
             listener.SetPressed(true, true);
             go.SendMessage("OnHover", false);
             Assert.Equal(Red, sprite.color);

@@ -108,5 +108,8 @@ public class UtilityTests
         RoundTrip(new Order { id = "o1", token = "t", packageName = "p", sku = "s" }, out xml);
         Assert.Contains("orderId=\"o1\"", xml);
         Assert.Contains("stoken=\"t\"", xml);
+        var watch = new AuctionHouseWatchListFile { watchLists = new Dictionary<sbyte, AuctionHouseWatchList>() };
+        watch.watchLists[3] = RoundTrip(new AuctionHouseWatchList { serverId = 3, watchedAuctionIds = new List<int> { 7 } }, out xml);
+        Assert.Equal(7, watch.watchLists[3].watchedAuctionIds[0]);
     }
 }

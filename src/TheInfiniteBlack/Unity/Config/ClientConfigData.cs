@@ -47,7 +47,7 @@ namespace TheInfiniteBlack.Unity.Config
     /// <summary>
     /// Maps a server id to its watch list.
     /// </summary>
-    public Dictionary<sbyte, AuctionHouseWatchListFile> watchLists;
+    public Dictionary<sbyte, AuctionHouseWatchList> watchLists;
   }
 
   public class AuctionHouseWatchList

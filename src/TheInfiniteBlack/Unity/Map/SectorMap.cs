@@ -255,6 +255,7 @@ namespace TheInfiniteBlack.Unity.Map
                     // 64 sections, progress is 10/64 ≈ 0.156.
                     loadProgress = loaded / totalSize;
                     yield return new WaitForEndOfFrame();
+                    loadTime += RealTime.deltaTime;
                     ++idx;
                 }
                 // After each row, x returns to the map origin and the position steps down one full
@@ -263,9 +264,6 @@ namespace TheInfiniteBlack.Unity.Map
                 var deltaY = -(y+1) * (sectionSize * tileSize);
                 sectionPos = transform.localPosition + new Vector3(0, deltaY, 0);
                 loadProgress = loaded / totalSize;
-                // Only one frame's delta is added per row, so totalLoadTime is the sum of 8
-                // deltas.
-                loadTime += RealTime.deltaTime;   
             }
             yield return new WaitForEndOfFrame();
             totalLoadTime = loadTime;

@@ -16,10 +16,6 @@ namespace TheInfiniteBlack.Unity.UI
 
 		public static UILongPressEventTrigger current;
 
-		/// <summary>
-		/// _pressDelta is updated only in Update, so a press released before any Update reads the
-		/// previous press's delta.
-		/// </summary>
 		protected float _pressStart;
 
 		protected bool _isPressed;
@@ -37,6 +33,7 @@ namespace TheInfiniteBlack.Unity.UI
 				current = this;
 				_isPressed = true;
 				_pressStart = RealTime.time;
+				_pressDelta = 0f;
 			}
 			else if (_isPressed)
 			{

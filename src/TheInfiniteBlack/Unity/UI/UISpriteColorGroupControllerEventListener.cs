@@ -59,15 +59,15 @@ namespace TheInfiniteBlack.Unity.UI
 			}
 			set
 			{
-				// Any assigned value tweens to the disabled colour, even true; without a collider
-				// nothing happens.
+				// Tweens to the normal colour when enabled, the disabled one when not; without a
+				// collider nothing happens.
 				Collider component = GetComponent<Collider>();
 				if (component != null)
 				{
 					component.enabled = value;
 					if (target != null)
 					{
-						target.SetColor(groupId, duration, disabled);
+						target.SetColor(groupId, duration, value ? normal : disabled);
 					}
 				}
 			}
@@ -75,8 +75,7 @@ namespace TheInfiniteBlack.Unity.UI
 
 		protected void OnPress(bool isPressed)
 		{
-			// target.enabled is read before the null check, so this needs target to be set.
-			if (target.enabled && UICamera.currentTouch != null && target != null && !_stickPress)
+			if (target != null && target.enabled && UICamera.currentTouch != null && !_stickPress)
 			{
 				if (isPressed)
 				{
