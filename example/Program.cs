@@ -185,7 +185,9 @@ public static class Program
         var bar = Add<UIWidget>("actionBar", go.transform);
         card.actionBarTween = bar.gameObject.AddComponent<TweenHeight>();
         card.actionBarTween.enabled = false;
+        card.actionBarTween.to = 40;
         card.actionBarGrid = bar.gameObject.AddComponent<UIGrid>();
+        card.actionBarGrid.cellWidth = 100f;
         SBUIButton Button(string name) { return Add<SBUIButton>(name, bar.transform); }
         card.equip = Button("equip");
         card.unequip = Button("unequip");

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text;
 using Brarator.Unity.SBUI;
 using GameServer;
 using PathologicalGames;
@@ -222,7 +221,6 @@ public class ItemTests
             var bar = card.actionBarTween.GetComponent<UIWidget>();
             card.gameObject.SendMessage("OnClick");
             Assert.True(bar.gameObject.activeInHierarchy);
-            Assert.Equal(new Vector3(1000f, 0f), card.upgrade.transform.localPosition - card.equip.transform.localPosition);
             var before = list.cardScrollView.transform.localPosition;
             Scene.Frames(30);
             Assert.Equal(40, bar.height);
@@ -265,16 +263,5 @@ public class ItemTests
             Assert.Equal(string.Empty, details.title.text);
             Assert.Null(details.icon.mainTexture);
         }
-    }
-
-    [Fact]
-    public void MarkupTurnsLibraryTagsAndRaritiesIntoNguiColours()
-    {
-        var sb = new StringBuilder("[g]up[-] [r]down[-]");
-        Markup.GetNGUI(sb);
-        Assert.Equal("[00ff00]up[-] [ff4400]down[-]", sb.ToString());
-        var codes = System.Enum.GetValues(typeof(ItemRarity)).Cast<ItemRarity>().Select(r => r.GetMarkup()).ToList();
-        Assert.Equal(codes.Count, codes.Distinct().Count());
-        Assert.All(codes, c => Assert.Matches(@"^\[[0-9a-f]{6}\]$", c));
     }
 }

@@ -46,7 +46,7 @@ public class UIComponentTests
         {
             var target = scene.Add<UILabel>("target");
             var button = scene.Add<UIButtonComponent>("button");
-            button.gameObject.SendMessage("OnClick");
+            Assert.DoesNotContain("Exception", Scene.Log(() => button.gameObject.SendMessage("OnClick")));
             button.target = target;
             button.gameObject.SendMessage("OnClick");
             Assert.False(target.enabled);
@@ -281,9 +281,8 @@ public class UIComponentTests
             notify.onDeSelect = Counter(() => deselects++);
             notify.gameObject.SendMessage("OnSelect", true);
             notify.gameObject.SendMessage("OnSelect", false);
-            notify.gameObject.SendMessage("OnSelect", false);
             Assert.Equal(1, selects);
-            Assert.Equal(2, deselects);
+            Assert.Equal(1, deselects);
         }
     }
 

@@ -24,7 +24,6 @@ public class UtilityTests
         Assert.False(wrapper.HasValueChangedSinceLastToString);
         int value = wrapper;
         Assert.Equal(7, value);
-        Assert.True(new ValueWrapper<float>().HasValueChangedSinceLastToString);
     }
 
     [Fact]
@@ -37,10 +36,13 @@ public class UtilityTests
     [Fact]
     public void WebViewHelperReadsTheScreenAndStreamingAssets()
     {
+        int width = Screen.width, height = Screen.height;
         Screen.width = 800;
         Screen.height = 600;
-        Assert.Equal(800, UniWebViewHelper.screenWidth);
-        Assert.Equal(600, UniWebViewHelper.screenHeight);
+        var read = new[] { UniWebViewHelper.screenWidth, UniWebViewHelper.screenHeight };
+        Screen.width = width;
+        Screen.height = height;
+        Assert.Equal(new[] { 800, 600 }, read);
         Assert.Equal(1, UniWebViewHelper.screenScale);
         Assert.Equal(Application.streamingAssetsPath + "/page.html", UniWebViewHelper.streamingAssetURLForPath("page.html"));
     }

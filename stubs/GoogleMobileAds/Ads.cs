@@ -7,7 +7,6 @@ namespace GoogleMobileAds.Api
 {
     public enum AdPosition
     {
-        Top,
         Bottom
     }
 
@@ -48,13 +47,11 @@ namespace GoogleMobileAds.Api
         public static BannerView latest { get; private set; }
 
         public readonly string adUnitId;
-        public readonly AdSize size;
         public readonly AdPosition position;
 
         public BannerView(string adUnitId, AdSize size, AdPosition position)
         {
             this.adUnitId = adUnitId;
-            this.size = size;
             this.position = position;
             latest = this;
         }

@@ -25,13 +25,13 @@ namespace DarkTonic.MasterAudio
         private static MasterAudio _instance;
         public List<GroupBus> groupBuses = new List<GroupBus>();
         public List<Playlist> musicPlaylists = new List<Playlist>();
-        public float playlistMasterVolume = 1f;
+        private float _playlistMasterVolume = 1f;
         private bool _playlistsMuted;
         private bool _started;
 
         public static bool SoundsReady { get { return _instance && _instance._started; } }
         public static PlaylistController OnlyPlaylistController { get { return PlaylistController.Instance; } }
-        public static float PlaylistMasterVolume { get { return _instance.playlistMasterVolume; } set { _instance.playlistMasterVolume = value; } }
+        public static float PlaylistMasterVolume { get { return _instance._playlistMasterVolume; } set { _instance._playlistMasterVolume = value; } }
         public static bool PlaylistsMuted { get { return _instance._playlistsMuted; } }
 
         public static GroupBus GrabBusByName(string busName) { return _instance.groupBuses.FirstOrDefault(b => b.busName == busName); }

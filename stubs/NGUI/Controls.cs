@@ -9,7 +9,6 @@ using UnityEngine;
 public class UITable : MonoBehaviour
 {
     public bool repositionNow;
-    public float padding;
 
     private void Update()
     {
@@ -21,7 +20,7 @@ public class UITable : MonoBehaviour
             if (!child.gameObject.activeInHierarchy) continue;
             var b = NGUIMath.CalculateRelativeWidgetBounds(transform, child);
             child.localPosition += new Vector3(0f, top - b.max.y);
-            top -= b.size.y + padding;
+            top -= b.size.y;
         }
     }
 }
@@ -29,7 +28,7 @@ public class UITable : MonoBehaviour
 /// <summary>Lines its active children up, cellWidth apart.</summary>
 public class UIGrid : MonoBehaviour
 {
-    public float cellWidth = 200f;
+    public float cellWidth;
 
     public virtual void Reposition()
     {
@@ -112,7 +111,6 @@ public class UICamera : MonoBehaviour
 {
     public class MouseOrTouch
     {
-        public Vector2 pos;
     }
 
     private static readonly List<UICamera> Enabled = new List<UICamera>();

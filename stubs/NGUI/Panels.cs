@@ -8,9 +8,7 @@ public class UIDrawCall
     public enum Clipping
     {
         None,
-        TextureMask,
-        SoftClip,
-        ConstrainButDontClip
+        SoftClip
     }
 }
 
@@ -92,6 +90,8 @@ public class UIScrollView : MonoBehaviour
     protected Bounds mBounds;
     protected bool mCalculatedBounds;
     private bool mDragging;
+    /// <summary>How fast content that is not moved at once springs back inside the window.</summary>
+    private const float ReturnStrength = 8f;
 
     public UIPanel panel { get { return mPanel ? mPanel : mPanel = GetComponent<UIPanel>(); } }
     public bool isDragging { get { return mDragging; } }
@@ -115,9 +115,9 @@ public class UIScrollView : MonoBehaviour
     {
         var b = bounds;
         var offset = panel.CalculateConstrainOffset(b.min, b.max);
-        if (offset.sqrMagnitude <= 0.1f) return false;
+        if (offset == Vector3.zero) return false;
         if (instant) Move(offset);
-        else SpringPosition.Begin(gameObject, transform.localPosition + offset, 13f);
+        else SpringPosition.Begin(gameObject, transform.localPosition + offset, ReturnStrength);
         return true;
     }
 

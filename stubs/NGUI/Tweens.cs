@@ -9,7 +9,6 @@ namespace AnimationOrTween
     public enum Direction
     {
         Reverse = -1,
-        Toggle = 0,
         Forward = 1
     }
 }
@@ -119,8 +118,8 @@ public class TweenPosition : UITweener
 
 public class TweenHeight : UITweener
 {
-    public int from = 100;
-    public int to = 100;
+    public int from;
+    public int to;
 
     protected override void OnUpdate(float factor) { GetComponent<UIWidget>().height = Mathf.RoundToInt(NGUIMath.Lerp(from, to, factor)); }
 }
@@ -129,7 +128,7 @@ public class TweenHeight : UITweener
 public class SpringPosition : MonoBehaviour
 {
     public Vector3 target;
-    public float strength = 10f;
+    public float strength;
 
     private void Update()
     {

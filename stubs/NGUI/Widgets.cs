@@ -176,14 +176,12 @@ public class UILabel : UIWidget
 
     public enum Crispness
     {
-        Never,
-        OnDesktop,
         Always
     }
 
     public int fontSize = 16;
     public Overflow overflowMethod = Overflow.ShrinkContent;
-    public Crispness keepCrispWhenShrunk = Crispness.OnDesktop;
+    public Crispness keepCrispWhenShrunk;
     private string mText = string.Empty;
     private Vector2 mPrintedSize;
 

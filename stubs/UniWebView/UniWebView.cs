@@ -6,11 +6,7 @@ using UnityEngine;
 
 public enum UniWebViewTransitionEdge
 {
-    None,
-    Top,
-    Left,
-    Bottom,
-    Right
+    None
 }
 
 public class UniWebViewEdgeInsets
@@ -41,7 +37,6 @@ public class UniWebView : MonoBehaviour
     public string url { get; set; }
     public UniWebViewEdgeInsets insets { get; set; }
     public bool isShowing { get; private set; }
-    public bool isStopped { get; private set; }
 
     public void Load()
     {
@@ -57,7 +52,7 @@ public class UniWebView : MonoBehaviour
         if (finishAction != null) finishAction();
     }
 
-    public void Stop() { isStopped = true; }
+    public void Stop() { }
 
     public void GoBack()
     {

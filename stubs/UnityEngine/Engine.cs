@@ -125,11 +125,8 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Unknown,
         Portrait,
-        PortraitUpsideDown,
-        LandscapeLeft,
-        LandscapeRight
+        LandscapeLeft
     }
 
     /// <summary>The host sets the screen's size and orientation.</summary>

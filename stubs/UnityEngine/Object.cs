@@ -59,6 +59,8 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal Transform _transform;
         internal bool activeSelf = true;
+        /// <summary>The activity last sent to its behaviours as OnEnable/OnDisable.</summary>
+        internal bool notifiedActive = true;
 
         public GameObject()
         {
@@ -85,13 +87,11 @@ namespace UnityEngine
         /// <summary>Runs change, then sends OnEnable/OnDisable to the objects whose activity it changed.</summary>
         internal void ChangeHierarchy(Action change)
         {
-            var tree = Tree().ToList();
-            var before = tree.Select(g => g.activeInHierarchy).ToList();
             change();
-            for (var i = 0; i < tree.Count; i++)
+            foreach (var g in Tree().ToList())
             {
-                var now = tree[i].activeInHierarchy;
-                if (now != before[i]) tree[i].Activate(!now, false);
+                var now = g.activeInHierarchy;
+                if (now != g.notifiedActive) g.Activate(!now, false);
             }
         }
 
@@ -110,6 +110,7 @@ namespace UnityEngine
             {
                 if (deactivate) Coroutines.Stop(g, null);
                 else if (!g.activeInHierarchy) continue;
+                g.notifiedActive = !deactivate;
                 foreach (var b in g.components.OfType<Behaviour>().ToList()) b.OnActivity(!deactivate);
             }
         }
@@ -175,6 +176,7 @@ namespace UnityEngine
             var copy = new GameObject();
             copy.name = name;
             copy.activeSelf = activeSelf;
+            copy.notifiedActive = false;
             map[this] = copy;
             map[_transform] = copy._transform;
             Cloner.CopyFields(_transform, copy._transform, map, false);
