@@ -61,6 +61,8 @@ public class SectorMapTests
             proxy.Connect(server);
             Assert.True(camera.enabled);
             Assert.Equal(new Vector3(24f, -68f, -10f), camera.transform.position);
+            Assert.True(skybox.riftBackground.activeInHierarchy);
+            Assert.False(skybox.normalBackground.activeInHierarchy);
             Scene.Frames();
             var marked = sections.SelectMany(s => s.sectors).Single(s => s.isPlayerSector);
             Assert.Equal(new[] { 12, 34 }, new[] { marked.x, marked.y });

@@ -168,9 +168,7 @@ namespace TheInfiniteBlack.Unity.Map
                 if (!controller.isCameraActive) controller.isCameraActive = true;
                 _isMapInitialized = true;
                 controller.SnapToSector(TibProxy.gameState.MyLoc);
-                // Assigning the field directly bypasses the riftSpace setter, so the skybox is not
-                // updated at this point.
-                _riftSpace = TibProxy.gameState.MyLoc.Rift;
+                riftSpace = TibProxy.gameState.MyLoc.Rift;
                 controller.TranslateToPlayerSector(false);            
             }
         }
