@@ -122,6 +122,7 @@ public class ItemDetailsCard : MonoBehaviour
 	private void OnEnable()
 	{
 		ResetVisuals();
+		_lastUpdateFrame = Int32.MinValue;
 	}
 	
 	private void Update()
@@ -131,7 +132,7 @@ public class ItemDetailsCard : MonoBehaviour
 			return;
 		}
 		// The visuals are rebuilt only when the context changed after the frame last drawn here,
-		// not every frame.
+		// not every frame. An enable clears the card, so it is drawn again.
 		if(_lastUpdateFrame < dialogContext.lastUpdateFrame)
 		{
 			UpdateVisuals();

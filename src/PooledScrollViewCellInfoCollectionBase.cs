@@ -71,8 +71,8 @@ public abstract class PooledScrollViewCellInfoCollectionBase<T> : IPooledScrollV
         set { _dataWasModified = value; }
     }
 
-    public virtual T first { get { return values.FirstOrDefault(); } }
-    public virtual T last { get { return values.LastOrDefault(); } }
+    public virtual T first { get { return values == null ? null : values.FirstOrDefault(); } }
+    public virtual T last { get { return values == null ? null : values.LastOrDefault(); } }
 
     /// <summary>
     /// Changes made after this frame's evaluation wait until the next frame. Until the first

@@ -81,10 +81,7 @@ public static class PooledScrollViewExtensions
 
             if ((label.overflowMethod == UILabel.Overflow.ShrinkContent) && !printed)
             {
-                --fontTest;
-
                 if (fontTest > 1) continue;
-                break;
             }
 
             if (label.overflowMethod == UILabel.Overflow.ResizeFreely)
@@ -106,6 +103,7 @@ public static class PooledScrollViewExtensions
                 {
                     height = height + 1;
                 }
+                printSize = new Vector2(width, height);
             }
             else if (label.overflowMethod == UILabel.Overflow.ResizeHeight)
             {
@@ -117,14 +115,15 @@ public static class PooledScrollViewExtensions
 				{
 				    height = height + 1;
 				}
+				printSize.y = height;
             }
             else
             {
                 printSize = NGUIText.CalculatePrintedSize(visibleText);
             }
 
-            // Stops at the first size whose text fits, or after one try for modes that do not
-            // shrink.
+            // Stops at the first size whose text fits or at the smallest size, or after one try for
+            // modes that do not shrink.
             break;
         }
 

@@ -259,6 +259,10 @@ public class ItemTests
             Scene.Frames();
             details.dialogContext = new ItemDetailsContext { engineeredItem = laser, lastUpdateFrame = Time.frameCount };
             Assert.Contains("did not load items/99", Scene.Log(() => Scene.Frames()));
+            details.enabled = false;
+            details.enabled = true;
+            Scene.Frames();
+            Assert.Equal("Laser", details.title.text);
             dialog.Hide();
             Assert.Equal(string.Empty, details.title.text);
             Assert.Null(details.icon.mainTexture);

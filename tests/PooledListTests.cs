@@ -98,6 +98,7 @@ public class PooledListTests
             var prefab = RowPrefab<GeneralEquipmentItemCell>(scene);
             var items = Enumerable.Range(0, 4).Select(i => ItemTests.Item("Laser" + i, ItemRarity.Rare)).ToArray();
             var cells = items.Select(i => new EquipmentItemCellInfo(i, prefab)).ToArray();
+            Assert.Null(view.data.first);
             foreach (var cell in cells) view.AddCell(cell);
             view.AddCell(new EquipmentItemCellInfo(items[0], prefab));
             Assert.Equal(4, view.data.Count);
@@ -157,6 +158,8 @@ public class PooledListTests
             Assert.Equal(new Vector2(40f, 16f), row.title.CalculateTextSize("[ff0000]Laser[-]"));
             row.title.overflowMethod = UILabel.Overflow.ResizeFreely;
             Assert.Equal(new Vector2(320f, 16f), row.title.CalculateTextSize(new string('x', 40)));
+            row.title.fontSize = 15;
+            Assert.Equal(new Vector2(16f, 16f), row.title.CalculateTextSize("xx"));
         }
     }
 }

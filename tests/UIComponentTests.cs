@@ -451,7 +451,7 @@ public class UIComponentTests
             listener.isEnabled = true;
             Assert.Equal(listener.normal, sprite.color);
             var lone = scene.Add<UISpriteColorGroupControllerEventListener>("lone");
-            Assert.DoesNotContain("Exception", Scene.Log(() => lone.gameObject.SendMessage("OnPress", true)));
+            Assert.DoesNotContain("Exception", Scene.Log(() => { lone.gameObject.SendMessage("OnPress", true); lone.gameObject.SendMessage("OnHover", true); }));
             listener.SetPressed(true, true);
             go.SendMessage("OnHover", false);
             Assert.Equal(Red, sprite.color);

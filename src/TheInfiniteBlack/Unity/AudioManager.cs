@@ -50,7 +50,7 @@ namespace TheInfiniteBlack.Unity
     {
       // Empty outside play mode or before the playlist controller is ready, so the inspector never
       // reads an unset playlist.
-      get { return Application.isPlaying && _mPlaylistController.ControllerIsReady ? _mCurrentPlaylist.playlistName : string.Empty; }
+      get { return Application.isPlaying && MasterAudio.SoundsReady && _mPlaylistController.ControllerIsReady ? _mCurrentPlaylist.playlistName : string.Empty; }
     }
 
     [Inspect(1), UsedImplicitly, GroupAttribute("Debug Info"), ReadOnly]
@@ -83,7 +83,7 @@ namespace TheInfiniteBlack.Unity
     [Inspect(6), UsedImplicitly, GroupAttribute("Debug Info"), ReadOnly]
     public float maMusicVolume
     {
-      get { return Application.isPlaying && _mPlaylistController.ControllerIsReady
+      get { return Application.isPlaying && MasterAudio.SoundsReady && _mPlaylistController.ControllerIsReady
         ? _mMusicVolume
         : 0f;
       }
@@ -92,7 +92,7 @@ namespace TheInfiniteBlack.Unity
     [Inspect(7), UsedImplicitly, GroupAttribute("Debug Info"), ReadOnly]
     public bool isPlaylistMuted
     {
-      get { return Application.isPlaying && _mPlaylistController.ControllerIsReady
+      get { return Application.isPlaying && MasterAudio.SoundsReady && _mPlaylistController.ControllerIsReady
         ? MasterAudio.PlaylistsMuted
         : false;
       }

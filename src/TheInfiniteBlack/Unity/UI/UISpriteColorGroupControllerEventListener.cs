@@ -90,7 +90,7 @@ namespace TheInfiniteBlack.Unity.UI
 
 		protected void OnHover(bool isOver)
 		{
-			if (target.enabled && !_stickPress)
+			if (target != null && target.enabled && !_stickPress)
 			{
 				target.SetColor(groupId, duration, (!isOver) ? normal : hover);
 			}

@@ -54,7 +54,7 @@ namespace TheInfiniteBlack.Unity.UI
 			RefreshGroupList();
 		}
 
-		private void OnEnable()
+		protected virtual void OnEnable()
 		{
 			RefreshGroupList();
 		}

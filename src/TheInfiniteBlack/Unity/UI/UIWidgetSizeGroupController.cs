@@ -37,8 +37,9 @@ namespace TheInfiniteBlack.Unity.UI
 		/// On each enable the base size is taken from this widget, replacing any values set in the
 		/// Inspector.
 		/// </summary>
-		protected void OnEnable()
+		protected override void OnEnable()
 		{
+			base.OnEnable();
 			baseWidget = GetComponent<UIWidget>();
 			if (baseWidget != null)
 			{
