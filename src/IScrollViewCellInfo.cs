@@ -41,7 +41,7 @@ public interface IPooledScrollViewCellInfoCollection
     bool dataWasModified { get; }
 }
 
-public interface IPooledScrollViewCellInifoCollection<T> where T : class, IScrollViewCellInfo
+public interface IPooledScrollViewCellInfoCollection<T> where T : class, IScrollViewCellInfo
 {
     IEnumerable<T> values { get; }
 

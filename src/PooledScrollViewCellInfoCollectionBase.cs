@@ -9,7 +9,7 @@ using UnityEngine;
 /// Keeps cells in insertion order plus a lookup by cellData that rejects duplicates. values is
 /// rebuilt from GetValues at most once per frame, and only after a change.
 /// </summary>
-public abstract class PooledScrollViewCellInfoCollectionBase<T> : IPooledScrollViewCellInifoCollection<T> where T : class, IScrollViewCellInfo
+public abstract class PooledScrollViewCellInfoCollectionBase<T> : IPooledScrollViewCellInfoCollection<T> where T : class, IScrollViewCellInfo
 {
     private bool _dataWasReset;
     private int _dataResetFrame;

@@ -20,7 +20,7 @@ public abstract class PooledScrollViewBase<T> : UIScrollView where T : class, IS
     public int rightBuffer;
 
     private int _lastMoveFrame;
-    private IPooledScrollViewCellInifoCollection<T> _data;
+    private IPooledScrollViewCellInfoCollection<T> _data;
     private bool _isInitialized;
 
     public int lastFrameVisible;
@@ -38,7 +38,7 @@ public abstract class PooledScrollViewBase<T> : UIScrollView where T : class, IS
     /// </summary>
     protected bool mBackingDataChanged { get; private set; }
 
-    public IPooledScrollViewCellInifoCollection<T> data
+    public IPooledScrollViewCellInfoCollection<T> data
     {
         get { return _data; }
         set
