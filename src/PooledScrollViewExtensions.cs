@@ -134,7 +134,7 @@ public static class PooledScrollViewExtensions
     /// <summary>
     /// Measures the printed size of the text on the label, then clears the label's text.
     /// </summary>
-    public static Vector2 CalculateTextSize2(this UILabel label, string text)
+    public static Vector2 MeasurePrintedSize(this UILabel label, string text)
     {
         label.text = text;
         label.ProcessText();
@@ -171,11 +171,11 @@ public static class PooledScrollViewExtensions
         item.AppendProsAndCons(prosSb, consSb);
         
         // Calculate sizes based on strings
-        var titleSize = cell.title.CalculateTextSize2(titleSb.ToString());
-        var subtitleSize = cell.subTitle.CalculateTextSize2(subtitleSb.ToString());
-        var descriptionSize = cell.description.CalculateTextSize2(descriptionSb.ToString());
-        var prosSize = cell.itemPros.CalculateTextSize2(prosSb.ToString());
-        var consSize = cell.itemCons.CalculateTextSize2(consSb.ToString());
+        var titleSize = cell.title.MeasurePrintedSize(titleSb.ToString());
+        var subtitleSize = cell.subTitle.MeasurePrintedSize(subtitleSb.ToString());
+        var descriptionSize = cell.description.MeasurePrintedSize(descriptionSb.ToString());
+        var prosSize = cell.itemPros.MeasurePrintedSize(prosSb.ToString());
+        var consSize = cell.itemCons.MeasurePrintedSize(consSb.ToString());
 
         // Only the taller of pros and cons counts toward the height, and 36 is added as a fixed
         // margin.
@@ -211,12 +211,12 @@ public static class PooledScrollViewExtensions
         auction.Item.AppendProsAndCons(prosSb, consSb);
         
         // Calculate sizes based on strings
-        var titleSize = cell.title.CalculateTextSize2(titleSb.ToString());
-        var subtitleSize = cell.subTitle.CalculateTextSize2(subtitleSb.ToString());
-        var descriptionSize = cell.description.CalculateTextSize2(descriptionSb.ToString());
-        var prosSize = cell.itemPros.CalculateTextSize2(prosSb.ToString());
-        var consSize = cell.itemCons.CalculateTextSize2(consSb.ToString());
-        var auctionSize = cell.auctionDetails.CalculateTextSize2(auctionDetails);
+        var titleSize = cell.title.MeasurePrintedSize(titleSb.ToString());
+        var subtitleSize = cell.subTitle.MeasurePrintedSize(subtitleSb.ToString());
+        var descriptionSize = cell.description.MeasurePrintedSize(descriptionSb.ToString());
+        var prosSize = cell.itemPros.MeasurePrintedSize(prosSb.ToString());
+        var consSize = cell.itemCons.MeasurePrintedSize(consSb.ToString());
+        var auctionSize = cell.auctionDetails.MeasurePrintedSize(auctionDetails);
 
         var heightToBe = titleSize.y + subtitleSize.y + descriptionSize.y + Mathf.Max(prosSize.y, consSize.y) + 10 + auctionSize.y;
         
