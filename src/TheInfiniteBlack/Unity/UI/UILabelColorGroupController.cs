@@ -11,10 +11,6 @@ namespace TheInfiniteBlack.Unity.UI
 	{
 		public Color color;
 
-		public UILabelColorGroupController()
-		{
-		}
-
 		/// <summary>
 		/// Deferred: the colour is applied in the next Update, not during this call.
 		/// </summary>

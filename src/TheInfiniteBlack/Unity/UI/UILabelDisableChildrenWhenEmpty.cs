@@ -12,10 +12,6 @@ namespace TheInfiniteBlack.Unity.UI
 
 		protected bool _childrenAreActive;
 
-		public UILabelDisableChildrenWhenEmpty()
-		{
-		}
-
 		/// <summary>
 		/// Children start active on each enable, so Update can hide them on the next frame if the
 		/// text is empty.

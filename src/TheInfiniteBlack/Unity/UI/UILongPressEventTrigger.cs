@@ -22,10 +22,6 @@ namespace TheInfiniteBlack.Unity.UI
 
 		protected float _pressDelta;
 
-		public UILongPressEventTrigger()
-		{
-		}
-
 		protected void OnPress(bool isDown)
 		{
 			if (isDown)

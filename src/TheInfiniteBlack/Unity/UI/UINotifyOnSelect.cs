@@ -9,9 +9,6 @@ namespace TheInfiniteBlack.Unity.UI
 		public List<EventDelegate> onSelect;
 		[HideInInspector]
 		public List<EventDelegate> onDeSelect;
-		public UINotifyOnSelect()
-		{
-		}
 		public void OnSelect(bool selected)
 		{
 			// Runs onDeSelect when selected is false and onSelect when it is true.

@@ -8,9 +8,6 @@ namespace TheInfiniteBlack.Unity.UI
 		public string group;
 		public int offsetFromBase;
 		protected UIPanel _panel;
-		public UIPanelDepthGroup()
-		{
-		}
 		/// <summary>
 		/// Depth becomes newBase + offsetFromBase; for example, base 10 with offset 2 gives depth
 		/// 12.

@@ -6,9 +6,6 @@ namespace TheInfiniteBlack.Unity.UI
 	{
 		public string group;
 		public int baseDepth;
-		public UIPanelDepthGroupController()
-		{
-		}
 		[ContextMenu("Execute")]
 		public void UpdatePanelDepths()
 		{

@@ -67,10 +67,6 @@ namespace TheInfiniteBlack.Unity.UI
 			}
 		}
 
-		public UISelectableButton()
-		{
-		}
-
 		/// <summary>
 		/// With a toggle, the state changes through OnToggleChanged instead of directly.
 		/// </summary>

@@ -19,9 +19,5 @@ namespace TheInfiniteBlack.Unity.UI
 				target.color = value;
 			}
 		}
-
-		public UISpriteColorGroup()
-		{
-		}
 	}
 }

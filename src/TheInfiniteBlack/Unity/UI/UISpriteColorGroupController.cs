@@ -12,10 +12,6 @@ namespace TheInfiniteBlack.Unity.UI
 
 		protected float _duration;
 
-		public UISpriteColorGroupController()
-		{
-		}
-
 		public void SetColor(int group, Color c)
 		{
 			groupId = group;

@@ -25,10 +25,6 @@ namespace TheInfiniteBlack.Unity.UI
 		protected bool _stickPress;
 		protected bool _isEnabled;
 
-		public UISpriteColorGroupControllerEventListener()
-		{
-		}
-
 		public void SetPressed(bool isPressed, bool holdPressState)
 		{
 			if (target != null)

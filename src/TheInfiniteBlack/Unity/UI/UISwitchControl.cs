@@ -55,10 +55,6 @@ namespace TheInfiniteBlack.Unity.UI
 			}
 		}
 
-		public UISwitchControl()
-		{
-		}
-
 		public void Enable()
 		{
 			_boxCollider.enabled = true;

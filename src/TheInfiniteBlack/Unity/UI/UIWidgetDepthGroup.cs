@@ -9,10 +9,6 @@ namespace TheInfiniteBlack.Unity.UI
 		public int offsetFromBase;
 		protected UIWidget _widget;
 
-		public UIWidgetDepthGroup()
-		{
-		}
-
 		/// <summary>
 		/// Depth = newBase + offsetFromBase, for example base 5 with offset 3 gives 8.
 		/// </summary>

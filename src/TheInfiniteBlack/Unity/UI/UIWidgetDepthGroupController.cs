@@ -7,9 +7,6 @@ namespace TheInfiniteBlack.Unity.UI
 	{
 		public int groupId;
 		public int baseDepth;
-		public UIWidgetDepthGroupController()
-		{
-		}
 		/// <summary>
 		/// Sets this widget and every matching child in the group, inactive ones included, to
 		/// offsets from baseDepth.

@@ -27,10 +27,6 @@ namespace TheInfiniteBlack.Unity.UI
 			}
 		}
 
-		protected UIWidgetPropertyGroup()
-		{
-		}
-
 		protected virtual void OnInitialize()
 		{
 		}

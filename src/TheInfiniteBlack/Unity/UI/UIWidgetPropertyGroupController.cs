@@ -16,10 +16,6 @@ namespace TheInfiniteBlack.Unity.UI
 		private int _loadedGroupId;
 		private readonly List<T> _groupObjects = new List<T>(10);
 
-		protected UIWidgetPropertyGroupController()
-		{
-		}
-
 		protected abstract void ApplyChange(IEnumerable<T> group);
 
 		[ContextMenu("Execute")]
