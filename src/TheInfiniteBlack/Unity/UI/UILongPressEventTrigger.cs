@@ -36,12 +36,12 @@ namespace TheInfiniteBlack.Unity.UI
 				// A release before longPressDelay counts as a click.
 				if (_pressDelta < longPressDelay)
 				{
-					Debug.Log(string.Format("UILongPressEventTrigger.OnPress() - click"));
+					Debug.Log("UILongPressEventTrigger.OnPress() - click");
 					EventDelegate.Execute(onClick);
 				}
 				else
 				{
-					Debug.Log(string.Format("UILongPressEventTrigger.OnPress() - longPress"));
+					Debug.Log("UILongPressEventTrigger.OnPress() - longPress");
 					EventDelegate.Execute(onLongPress);
 				}
 				// Clearing _isPressed makes the forced release from Update fire only once.

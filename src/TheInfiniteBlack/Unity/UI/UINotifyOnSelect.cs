@@ -12,7 +12,7 @@ namespace TheInfiniteBlack.Unity.UI
 		public void OnSelect(bool selected)
 		{
 			// Runs onDeSelect when selected is false and onSelect when it is true.
-			EventDelegate.Execute((!selected) ? onDeSelect : onSelect);
+			EventDelegate.Execute(selected ? onSelect : onDeSelect);
 		}
 	}
 }

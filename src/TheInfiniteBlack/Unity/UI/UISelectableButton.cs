@@ -117,7 +117,7 @@ namespace TheInfiniteBlack.Unity.UI
 			{
 				return;
 			}
-			state = ((UIToggle.current.value) ? ButtonState.Selected : ButtonState.Normal);
+			state = UIToggle.current.value ? ButtonState.Selected : ButtonState.Normal;
 		}
 
 		/// <summary>
@@ -212,7 +212,7 @@ namespace TheInfiniteBlack.Unity.UI
 			{
 				return;
 			}
-			state = ((!isOver) ? ButtonState.Normal : ButtonState.Hover);
+			state = isOver ? ButtonState.Hover : ButtonState.Normal;
 		}
 
 		protected void OnDrag(Vector2 delta)
@@ -236,7 +236,7 @@ namespace TheInfiniteBlack.Unity.UI
 			{
 				return;
 			}
-			state = ((!_isSelected) ? ButtonState.Selected : ButtonState.Normal);
+			state = _isSelected ? ButtonState.Normal : ButtonState.Selected;
 		}
 
 		protected void OnPress(bool isDown)

@@ -49,18 +49,18 @@ namespace TheInfiniteBlack.Unity.UI
 				{
 					return false;
 				}
-				Collider component = GetComponent<Collider>();
+				Collider collider = GetComponent<Collider>();
 				// Counts as enabled only if a collider exists and is enabled.
-				return (bool)component && component.enabled;
+				return collider && collider.enabled;
 			}
 			set
 			{
 				// Tweens to the normal colour when enabled, the disabled one when not; without a
 				// collider nothing happens.
-				Collider component = GetComponent<Collider>();
-				if (component != null)
+				Collider collider = GetComponent<Collider>();
+				if (collider != null)
 				{
-					component.enabled = value;
+					collider.enabled = value;
 					if (target != null)
 					{
 						target.SetColor(groupId, duration, value ? normal : disabled);
@@ -88,7 +88,7 @@ namespace TheInfiniteBlack.Unity.UI
 		{
 			if (target != null && target.enabled && !_stickPress)
 			{
-				target.SetColor(groupId, duration, (!isOver) ? normal : hover);
+				target.SetColor(groupId, duration, isOver ? hover : normal);
 			}
 		}
 

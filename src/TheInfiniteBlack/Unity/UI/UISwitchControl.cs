@@ -130,11 +130,11 @@ namespace TheInfiniteBlack.Unity.UI
 			{
 				return;
 			}
-			switchTarget.transform.localPosition = ((!_value) ? switchPosOff : switchPosOn);
-			switchBackgroundTarget.spriteName = ((!_value) ? offBackgroundSprite : onBackgroundSprite);
-			onLabel.alpha = ((!_value) ? 0f : 1f);
+			switchTarget.transform.localPosition = _value ? switchPosOn : switchPosOff;
+			switchBackgroundTarget.spriteName = _value ? onBackgroundSprite : offBackgroundSprite;
+			onLabel.alpha = _value ? 1f : 0f;
 			onLabel.enabled = _value;
-			offLabel.alpha = ((!_value) ? 1f : 0f);
+			offLabel.alpha = _value ? 0f : 1f;
 			offLabel.enabled = !_value;
 		}
 
@@ -148,15 +148,15 @@ namespace TheInfiniteBlack.Unity.UI
 			{
 				return;
 			}
-			int num = _widget.height - switchPadding * 2;
-			switchTarget.height = num;
-			switchTarget.width = num;
-			float num2 = (float)switchPadding + (float)num * 0.5f;
-			switchPosOn.x = num2;
+			int knobSize = _widget.height - switchPadding * 2;
+			switchTarget.height = knobSize;
+			switchTarget.width = knobSize;
+			float knobCentre = switchPadding + knobSize * 0.5f;
+			switchPosOn.x = knobCentre;
 			switchPosOn.y = 0f;
 			// localCorners[3] is the background's right edge, so the off position sits one
 			// knob-radius in from that edge.
-			switchPosOff.x = switchBackgroundTarget.localCorners[3].x - num2;
+			switchPosOff.x = switchBackgroundTarget.localCorners[3].x - knobCentre;
 			switchPosOff.y = 0f;
 			if (controlLabel != null)
 			{
@@ -180,9 +180,9 @@ namespace TheInfiniteBlack.Unity.UI
 				return;
 			}
 			_value = toState;
-			UILabel fromLabel = ((!toState) ? onLabel : offLabel);
-			UILabel toLabel = ((!toState) ? offLabel : onLabel);
-			string toBackground = ((!toState) ? offBackgroundSprite : onBackgroundSprite);
+			UILabel fromLabel = toState ? offLabel : onLabel;
+			UILabel toLabel = toState ? onLabel : offLabel;
+			string toBackground = toState ? onBackgroundSprite : offBackgroundSprite;
 			toLabel.alpha = 0f;
 			toLabel.enabled = true;
 			TweenAlpha tweenAlpha = TweenAlpha.Begin(fromLabel.gameObject, transitionTime / 2f, 0f);
@@ -194,7 +194,7 @@ namespace TheInfiniteBlack.Unity.UI
 				switchBackgroundTarget.spriteName = toBackground;
 				TweenAlpha.Begin(toLabel.gameObject, transitionTime / 2f, 1f);
 			}, true);
-			TweenPosition.Begin(switchTarget.gameObject, transitionTime, (!_value) ? switchPosOff : switchPosOn);
+			TweenPosition.Begin(switchTarget.gameObject, transitionTime, _value ? switchPosOn : switchPosOff);
 			// onChange fires at the start of the tween, not when it ends.
 			if (EventDelegate.IsValid(onChange))
 			{

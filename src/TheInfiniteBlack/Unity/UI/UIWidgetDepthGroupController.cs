@@ -14,19 +14,17 @@ namespace TheInfiniteBlack.Unity.UI
 		[ContextMenu("Set To Base")]
 		public void SetToBase()
 		{
-			UIWidget component = GetComponent<UIWidget>();
-			if (component != null)
+			UIWidget widget = GetComponent<UIWidget>();
+			if (widget != null)
 			{
-				component.depth = baseDepth;
+				widget.depth = baseDepth;
 			}
-			UIWidgetDepthGroup[] array = (from c in GetComponentsInChildren<UIWidgetDepthGroup>(true)
+			UIWidgetDepthGroup[] groups = (from c in GetComponentsInChildren<UIWidgetDepthGroup>(true)
 			where c.groupId == groupId
 			select c).ToArray();
-			UIWidgetDepthGroup[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (UIWidgetDepthGroup depthGroup in groups)
 			{
-				UIWidgetDepthGroup uIWidgetDepthGroup = array2[i];
-				uIWidgetDepthGroup.Rebase(baseDepth);
+				depthGroup.Rebase(baseDepth);
 			}
 		}
 

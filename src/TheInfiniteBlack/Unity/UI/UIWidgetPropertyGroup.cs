@@ -36,7 +36,7 @@ namespace TheInfiniteBlack.Unity.UI
 			_target = GetComponent<T>();
 			if (!_target)
 			{
-				Debug.Log(string.Format("UISpriteColorGroup Target is null"));
+				Debug.Log("UISpriteColorGroup Target is null");
 			}
 			OnInitialize();
 			// Marked initialised even if no target was found, so the lookup is not retried.

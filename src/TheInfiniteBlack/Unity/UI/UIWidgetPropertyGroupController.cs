@@ -38,10 +38,7 @@ namespace TheInfiniteBlack.Unity.UI
 			{
 				return;
 			}
-			_groupObjects.AddRange(componentsInChildren.Where(delegate(T c)
-			{
-				return c.groupId == groupId;
-			}));
+			_groupObjects.AddRange(componentsInChildren.Where(c => c.groupId == groupId));
 			_loadedGroupId = groupId;
 		}
 
