@@ -75,12 +75,12 @@ public class GeneralItemCard : EquipmentItemCardBase
             // set, so assign this only after InitializeCard.
             if (value)
             {
-                gameObject.name = string.Concat("_" + item.LongName);
+                gameObject.name = "_" + item.LongName;
                 NGUITools.SetActiveSelf(equippedIndicator, true);
             }
             else
             {
-                gameObject.name = string.Concat(item.LongName);
+                gameObject.name = item.LongName;
                 NGUITools.SetActiveSelf(equippedIndicator, false);
             }
             mIsEquipped = value;
@@ -220,11 +220,11 @@ public class GeneralItemCard : EquipmentItemCardBase
             NGUITools.SetActiveSelf(toBank.gameObject, !mIsEquipped);
             NGUITools.SetActiveSelf(toInventory.gameObject, false);
             // Equipped items are never offered for auction.
-            NGUITools.SetActiveSelf(toAuction.gameObject, (mIsEquipped || !item.CanAuction ? false : true));
+            NGUITools.SetActiveSelf(toAuction.gameObject, !mIsEquipped && item.CanAuction);
             NGUITools.SetActiveSelf(scrap.gameObject, !mIsEquipped);
             NGUITools.SetActiveSelf(jettison.gameObject, !mIsEquipped);
             // Upgrading is offered only for unequipped items above Common rarity.
-            NGUITools.SetActiveSelf(upgrade.gameObject, (mIsEquipped || item.Rarity <= ItemRarity.Common ? false : true));
+            NGUITools.SetActiveSelf(upgrade.gameObject, !mIsEquipped && item.Rarity > ItemRarity.Common);
         }
         else if (viewContext == ItemViewContext.InventoryOther)
         {
@@ -251,13 +251,13 @@ public class GeneralItemCard : EquipmentItemCardBase
             NGUITools.SetActiveSelf(toInventory.gameObject, true);
             NGUITools.SetActiveSelf(scrap.gameObject, true);
             NGUITools.SetActiveSelf(jettison.gameObject, false);
-            NGUITools.SetActiveSelf(upgrade.gameObject, (mIsEquipped || item.Rarity <= ItemRarity.Common ? false : true));
+            NGUITools.SetActiveSelf(upgrade.gameObject, !mIsEquipped && item.Rarity > ItemRarity.Common);
             // Common, NoDrop or non-auctionable items show the "cannot be auctioned" note instead
             // of the auction button.
             if (item.Rarity == ItemRarity.Common || item.NoDrop || !item.CanAuction)
             {
                 NGUITools.SetActiveSelf(toAuction.gameObject, false);
-                TheInfiniteBlack.Unity.Extensions.LogD(this, string.Concat(new object[] { name, " - setting specialNoteText" }));
+                this.LogD(name + " - setting specialNoteText");
                 specialNote.text = "ITEM CANNOT BE AUCTIONED";
             }
             else
@@ -361,7 +361,7 @@ public class GeneralItemCard : EquipmentItemCardBase
         }
         // This assumes the card sits inside a UIScrollView; there is no check if none is found.
         UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(actionBarGrid.transform);
-        Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(scrollView.transform, base.transform);
+        Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(scrollView.transform, transform);
         if (actionBarTween.direction == AnimationOrTween.Direction.Reverse)
         {
             NGUITools.SetActiveSelf(actionBarTween.gameObject, false);
@@ -384,9 +384,9 @@ public class GeneralItemCard : EquipmentItemCardBase
 
     private void Start()
     {
-        EventDelegate.Add(equip.onClick, new EventDelegate.Callback(EquipItem));
-        EventDelegate.Add(unequip.onClick, new EventDelegate.Callback(UnEquipItem));
-        EventDelegate.Add(toggle.onChange, new EventDelegate.Callback(OnToggleChanged));
-        EventDelegate.Add(actionBarTween.onFinished, new EventDelegate.Callback(OnActionBarTweenFinished), false);
+        EventDelegate.Add(equip.onClick, EquipItem);
+        EventDelegate.Add(unequip.onClick, UnEquipItem);
+        EventDelegate.Add(toggle.onChange, OnToggleChanged);
+        EventDelegate.Add(actionBarTween.onFinished, OnActionBarTweenFinished, false);
     }
 }

@@ -52,7 +52,7 @@ where T2 : IGeneralScrollViewContext<T1>
 		{
 			return;
 		}
-		TheInfiniteBlack.Unity.Extensions.LogD(this, "Context Has Changed");
+		this.LogD("Context Has Changed");
 
 		this._refreshView = true;
 		this.Clear();
@@ -67,10 +67,10 @@ where T2 : IGeneralScrollViewContext<T1>
 	[ContextMenu("Dump Context Items")]
 	public void DumpContextItems()
 	{
-		TheInfiniteBlack.Unity.Extensions.LogD(this, string.Format("Context Count: {0}", this.context.items.Count()));
+		this.LogD(string.Format("Context Count: {0}", this.context.items.Count()));
 		foreach (T1 item in this.context.items)
 		{
-			TheInfiniteBlack.Unity.Extensions.LogD(this, string.Format("{0}", item.ToString()));
+			this.LogD(string.Format("{0}", item.ToString()));
 		}
 	}
 

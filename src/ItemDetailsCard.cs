@@ -111,7 +111,7 @@ public class ItemDetailsCard : MonoBehaviour
 		var tex = Resources.Load<Texture2D>(path);
 		if(tex == null)
 		{
-			TheInfiniteBlack.Unity.Extensions.LogD(this, string.Format("did not load {0}", path));
+			this.LogD(string.Format("did not load {0}", path));
 		}
 		else
 		{
