@@ -220,18 +220,17 @@ namespace TheInfiniteBlack.Unity
         return;
       }
 
-      var intendedPlaylist = playlist;
       // Settings updates pass true, so a muted state fully stops music rather than leaving it
       // muted mid-track.
       if(stopMutedPlaylists && MasterAudio.PlaylistsMuted)
       {
         StopPlaylist();
       }
-      else if (_mCurrentPlaylist != intendedPlaylist && !MasterAudio.PlaylistsMuted)
+      else if (_mCurrentPlaylist != playlist && !MasterAudio.PlaylistsMuted)
       {
-        _mPlaylistController.StartPlaylist(intendedPlaylist.playlistName);
+        _mPlaylistController.StartPlaylist(playlist.playlistName);
       }
-      _mCurrentPlaylist = intendedPlaylist;
+      _mCurrentPlaylist = playlist;
     }
 
     /// <summary>
@@ -316,7 +315,7 @@ namespace TheInfiniteBlack.Unity
 
     private void OnDisable()
     {
-      TibProxy.accountManager.onSettingsUpdatedEvent -= AccountManager_onSettingsUpdatedEvent;;
+      TibProxy.accountManager.onSettingsUpdatedEvent -= AccountManager_onSettingsUpdatedEvent;
     }
     
     private void Update()

@@ -156,14 +156,14 @@ namespace TheInfiniteBlack.Unity.Config
     public float level;
 
     [XmlIgnore]
-    public sbyte serverId { get { return unchecked ((sbyte)(serverIdInt)); } set { serverIdInt = value; } }
+    public sbyte serverId { get { return unchecked((sbyte)serverIdInt); } set { serverIdInt = value; } }
     [XmlIgnore]
-    public ShipClass shipClass { get { return unchecked((ShipClass)(System.Enum.IsDefined(typeof(ShipClass), (sbyte)shipClassInt) ? (int)(ShipClass)System.Enum.ToObject(typeof(ShipClass), (sbyte)shipClassInt) : -1)); } set { shipClassInt = unchecked ((int)(value)); } }
+    public ShipClass shipClass { get { return System.Enum.IsDefined(typeof(ShipClass), unchecked((sbyte)shipClassInt)) ? unchecked((ShipClass)shipClassInt) : (ShipClass)(-1); } set { shipClassInt = (int)value; } }
 
     public LoginInfo()
     {
       // Starts shipClassInt at -128 and serverIdInt at -1, the defaults for a new login entry.
-      shipClass = unchecked ((ShipClass)(-128));
+      shipClass = (ShipClass)(-128);
       serverId = -1;
     }
   }
