@@ -65,17 +65,17 @@ public class ItemDetailsCard : MonoBehaviour
 		// Values below 1 format to "$" alone, because every digit in this pattern is optional.
 		creditValue.text = String.Format("{0:$###,###,###}", itm.ActualCreditValue);
 
-        StringBuilder tmp = new StringBuilder();
-        tmp.AppendFormat("{0}", "[g]");
+        StringBuilder detailsText = new StringBuilder();
+        detailsText.Append("[g]");
         // Each line of the pros list is prefixed with its colour tag, so wrapped lines keep their
         // colour in the text list.
-        tmp.AppendLine(itm.Pros.Replace("\n", "\n" + "[g]"));
-        tmp.AppendFormat("{0}", "[r]");
-        tmp.AppendLine(itm.Cons.Replace("\n", "\n" + "[r]"));
-        Markup.GetNGUI(tmp);
+        detailsText.AppendLine(itm.Pros.Replace("\n", "\n[g]"));
+        detailsText.Append("[r]");
+        detailsText.AppendLine(itm.Cons.Replace("\n", "\n[r]"));
+        Markup.GetNGUI(detailsText);
         
         detailsTextList.Clear();
-        detailsTextList.Add(tmp.ToString());
+        detailsTextList.Add(detailsText.ToString());
         if(((UIScrollBar)this.detailsTextList.scrollBar).barSize < 1.0f)
         {
             NGUITools.SetActiveSelf(this.detailsTextList.scrollBar.gameObject, true);

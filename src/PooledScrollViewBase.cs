@@ -83,7 +83,7 @@ public abstract class PooledScrollViewBase : UIScrollView
         {
             Vector2 size = panel.GetViewSize();
 
-            bool applyClipping = !(panel.clipping == UIDrawCall.Clipping.None);
+            bool applyClipping = panel.clipping != UIDrawCall.Clipping.None;
             Vector4 clipRegion = panel.finalClipRegion;
 
             Vector3 center = new Vector3(clipRegion.x, clipRegion.y);
@@ -174,15 +174,14 @@ public abstract class PooledScrollViewBase : UIScrollView
 
         foreach (var cellInfo in cellValues)
         {
-            var scrollListCellInfo = cellInfo;
-            bool isInView = scrollListCellInfo.IsContainedIn(bufBounds);
+            bool isInView = cellInfo.IsContainedIn(bufBounds);
 
             if (beingDestroyed.Contains(cellInfo))
             {
                 beingDestroyed.Remove(cellInfo);
             }
 
-            if (!isInView && (scrollListCellInfo.isBound))
+            if (!isInView && (cellInfo.isBound))
             {
                 if (_visibleLastFrame.Contains(cellInfo))
                 {
@@ -190,15 +189,15 @@ public abstract class PooledScrollViewBase : UIScrollView
                 }
 
                 // Despawned rows are reparented under the pool's transform.
-                cellPool.Despawn(scrollListCellInfo.cellTransform, cellPool.transform);
-                scrollListCellInfo.Unbind();
+                cellPool.Despawn(cellInfo.cellTransform, cellPool.transform);
+                cellInfo.Unbind();
             }
-            else if (isInView && !scrollListCellInfo.isBound)
+            else if (isInView && !cellInfo.isBound)
             {
-                var cell = cellPool.Spawn(scrollListCellInfo.cellPrefab, transform);
+                var cell = cellPool.Spawn(cellInfo.cellPrefab, transform);
 
-                scrollListCellInfo.BindCell(cell);
-                _visibleLastFrame.Add(scrollListCellInfo);
+                cellInfo.BindCell(cell);
+                _visibleLastFrame.Add(cellInfo);
             }
 
             if(isInView)

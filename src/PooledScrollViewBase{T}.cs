@@ -81,7 +81,7 @@ public abstract class PooledScrollViewBase<T> : UIScrollView where T : class, IS
         {
             Vector2 size = panel.GetViewSize();
 
-            bool applyClipping = !(panel.clipping == UIDrawCall.Clipping.None);
+            bool applyClipping = panel.clipping != UIDrawCall.Clipping.None;
             Vector4 clipRegion = panel.finalClipRegion;
 
             Vector3 center = new Vector3(clipRegion.x, clipRegion.y);
@@ -179,15 +179,14 @@ public abstract class PooledScrollViewBase<T> : UIScrollView where T : class, IS
 
         foreach (var cellInfo in cellValues)
         {
-            var scrollListCellInfo = cellInfo;
-            var isInView = scrollListCellInfo.IsContainedIn(bufBounds);
+            var isInView = cellInfo.IsContainedIn(bufBounds);
 
             if (beingDestroyed.Contains(cellInfo))
             {
                 beingDestroyed.Remove(cellInfo);
             }
 
-            if (!isInView && (scrollListCellInfo.isBound))
+            if (!isInView && (cellInfo.isBound))
             {
                 if (_visibleLastFrame.Contains(cellInfo))
                 {
@@ -195,15 +194,15 @@ public abstract class PooledScrollViewBase<T> : UIScrollView where T : class, IS
                 }
 
                 // Despawned rows go back under the pool's transform.
-                cellPool.Despawn(scrollListCellInfo.cellTransform, cellPool.transform);
-                scrollListCellInfo.Unbind();
+                cellPool.Despawn(cellInfo.cellTransform, cellPool.transform);
+                cellInfo.Unbind();
             }
-            else if (isInView && !scrollListCellInfo.isBound)
+            else if (isInView && !cellInfo.isBound)
             {
-                var cell = cellPool.Spawn(scrollListCellInfo.cellPrefab, transform);
+                var cell = cellPool.Spawn(cellInfo.cellPrefab, transform);
 
-                scrollListCellInfo.BindCell(cell);
-                _visibleLastFrame.Add(scrollListCellInfo);
+                cellInfo.BindCell(cell);
+                _visibleLastFrame.Add(cellInfo);
             }
         }
 
